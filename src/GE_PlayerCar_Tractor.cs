@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class GE_PlayerCar_Tractor : GE_PlayerCar
+{
+}
