@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class MGBaseObject : MonoBehaviour
 {
-    protected float _w = 1.0F;
-    protected float _h = 1.0F;
+    internal float _w = 1.0F;
+    internal float _h = 1.0F;
 
     public float x
     {

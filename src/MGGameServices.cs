@@ -219,7 +219,7 @@ public class MGGameServices
     public static bool IsAchievementAlreadyOnServer(string id)
     {
         float serverValue = MGLocalStorage.getFloat("ach_" + id, 0f);
-        return serverValue < 100f;
+        return serverValue >= 100f;
     }
 
     public static void SetAchievementCompleteOnServer(string id)
@@ -371,6 +371,13 @@ public class MGGameServices
         {
             Debug.Log("AUTO LOGIN ENABLED");
             GE_GameSettings.autoLoginGooglePlay = true;
+
+            foreach (QueuedScore qs in _queuedScores)
+                SubmitScoreAndroid(qs.score, qs.id);
+            foreach (QueuedAchievement qa in _queuedAchievements)
+                SubmitAchievementAndroid(qa.val, qa.id, qa.showBanner);
+            _queuedScores.Clear();
+            _queuedAchievements.Clear();
         }
         else
         {

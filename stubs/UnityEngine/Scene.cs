@@ -127,9 +127,11 @@ namespace UnityEngine
             activeSelf = value;
         }
 
-        public T AddComponent<T>() where T : Component, new()
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type type)
         {
-            T c = new T();
+            Component c = (Component)Activator.CreateInstance(type);
             c.gameObject = this;
             c.name = name;
             _components.Add(c);

@@ -1,0 +1,8 @@
+public class UI_Screen_LevelSelect : UI_Screen_Thumbdrift_Base
+{
+    protected override void createScreenArrangement()
+    {
+        base.createScreenArrangement();
+        createBackBtn();
+    }
+}
