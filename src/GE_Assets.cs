@@ -21,6 +21,7 @@ public class GE_Assets : MonoBehaviour
         instance = this;
         _templates = new GameObject("templates");
         _templates.SetActive(false);
+        _templates.transform.SetParent(transform);
 
         carCam = child(_templates, "carCam");
         carCam.AddComponent<Camera>();

@@ -27,7 +27,9 @@ public class MGMenuSystem : MonoBehaviour
         closeUIScreen();
         if (!_screens.ContainsKey(inType))
         {
-            _screens[inType] = (MGUIScreenBase)new GameObject(inType.Name).AddComponent(inType);
+            GameObject tObj = new GameObject(inType.Name);
+            tObj.transform.SetParent(transform);
+            _screens[inType] = (MGUIScreenBase)tObj.AddComponent(inType);
             _screens[inType].init();
         }
         currentScreen = _screens[inType];

@@ -39,6 +39,7 @@ public class MGUIScreenBase : MGBaseObject
     public virtual void init()
     {
         _uiCamera = new GameObject("uiCamera").AddComponent<Camera>();
+        _uiCamera.transform.SetParent(transform);
         _uiCamera.transform.position = new Vector3(0.0F, 0.0F, -1000.0F);
     }
 
