@@ -55,6 +55,7 @@ public class GE_PlayerCar : MGBaseObject
     {
         if (isInUI == true || isDead == true || replayMode == true)
         {
+            velocity = Vector3.zero;
             return;
         }
 
