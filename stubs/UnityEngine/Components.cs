@@ -217,6 +217,10 @@ namespace UnityEngine
 
         static void set(string key, string value)
         {
+            if (values.TryGetValue(key, out string old) && old == value)
+            {
+                return;
+            }
             values[key] = value;
             File.WriteAllLines(Path, values.Select(kv => kv.Key + "=" + kv.Value));
         }

@@ -355,11 +355,11 @@ namespace UnityEngine
             }
             foreach (Coroutine c in _coroutines.ToArray())
             {
-                if (!c.owner)
+                if (!c.owner || !c.owner.gameObject.activeInHierarchy)
                 {
                     _coroutines.Remove(c);
                 }
-                else if (Time.time >= c.resumeAt && c.owner.gameObject.activeInHierarchy)
+                else if (Time.time >= c.resumeAt)
                 {
                     if (!c.routine.MoveNext())
                     {
