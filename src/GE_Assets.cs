@@ -29,7 +29,6 @@ public class GE_Assets : MonoBehaviour
         fanfareShader = Shader.Find("Custom/Fanfare");
         mat_black = new Material(Shader.Find("Unlit/Color"));
         englishFont = new Font();
-        englishFont.name = "English";
 
         buildCar<GE_PlayerCar_Herbie>("herbie", "Herbie").isIntroCar = true;
         buildCar<GE_PlayerCar_Tractor>("tractor", "Tractor").isIntroCar = true;

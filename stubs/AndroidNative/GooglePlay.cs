@@ -97,7 +97,6 @@ public class GooglePlayResult
 
 public class GP_LeaderboardResult : GooglePlayResult
 {
-    public string LeaderboardId;
 }
 
 public class GooglePlayManager : SA_Singleton<GooglePlayManager>
@@ -156,7 +155,6 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager>
         GP_LeaderboardResult result = new GP_LeaderboardResult();
         result.IsSucceeded = true;
         result.Message = "ok";
-        result.LeaderboardId = id;
         ActionScoresListLoaded(result);
     }
 

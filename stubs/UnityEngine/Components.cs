@@ -128,7 +128,6 @@ namespace UnityEngine
 
     public class Font
     {
-        public string name;
     }
 
     public class ParticleSystem : Component
