@@ -81,5 +81,6 @@ public class GE_PlayerCar : MGBaseObject
         driver.chestRoot.AddTorque(transform.right * driver.crashForce_torque);
 
         GE_GameSettings.addDistanceAllTime(carDataID, distance);
+        MGGameServices.SubmitScore((int)distance, Data.leaderboard.distance.androidID);
     }
 }

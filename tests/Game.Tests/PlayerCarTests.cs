@@ -119,6 +119,7 @@ public class PlayerCarTests
             Assert.True(chest.velocity.y > 0.0F && chest.velocity.z > 0.0F);
             Assert.True(chest.angularVelocity.magnitude > 0.0F);
             Assert.Equal(total, GE_GameSettings.getDistanceAllTime("herbie"), 3);
+            Assert.Equal((int)d, GooglePlayManager.Instance.GetLeaderBoard(Data.leaderboard.distance.androidID).sent[^1].LongScore);
         }
     }
 
