@@ -99,7 +99,6 @@ namespace UnityEngine
         public void SetTextureOffset(string name, Vector2 offset) { _offsets[name] = offset; }
         public Vector2 GetTextureOffset(string name) => _offsets.GetValueOrDefault(name);
         public void SetFloat(string name, float value) { _floats[name] = value; }
-        public float GetFloat(string name) => _floats.GetValueOrDefault(name);
     }
 
     public class Shader
@@ -118,7 +117,6 @@ namespace UnityEngine
         }
 
         public static void SetGlobalFloat(string name, float value) { _globals[name] = value; }
-        public static float GetGlobalFloat(string name) => _globals.GetValueOrDefault(name);
     }
 
     public class Camera : Component
