@@ -5,7 +5,7 @@ public class MGTools
 {
     public static void recursiveLayerChange(Transform inTransform, string inLayerName)
     {
-        foreach (Transform t in inTransform.GetComponentsInChildren<Transform>())
+        foreach (Transform t in inTransform.GetComponentsInChildren<Transform>(true))
         {
             t.gameObject.layer = LayerMask.NameToLayer(inLayerName);
         }

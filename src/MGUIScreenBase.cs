@@ -41,6 +41,9 @@ public class MGUIScreenBase : MGBaseObject
         _uiCamera = new GameObject("uiCamera").AddComponent<Camera>();
         _uiCamera.transform.SetParent(transform);
         _uiCamera.transform.position = new Vector3(0.0F, 0.0F, -1000.0F);
+        _uiCamera.orthographic = true;
+        _uiCamera.orthographicSize = topBorder;
+        _uiCamera.farClipPlane = 2000.0F;
     }
 
     public virtual void openScreen()
@@ -101,7 +104,8 @@ public class MGUIScreenBase : MGBaseObject
     {
         GameObject tObj = new GameObject(inName);
         Mesh tMesh = tObj.AddComponent<MeshFilter>().mesh;
-        tMesh.vertices = new Vector3[] { new Vector3(-0.5F, -0.5F, 0.0F), new Vector3(-0.5F, 0.5F, 0.0F), new Vector3(0.5F, 0.5F, 0.0F), new Vector3(0.5F, -0.5F, 0.0F) };
+        float tHalf = spriteSize * 0.5F;
+        tMesh.vertices = new Vector3[] { new Vector3(-tHalf, -tHalf, 0.0F), new Vector3(-tHalf, tHalf, 0.0F), new Vector3(tHalf, tHalf, 0.0F), new Vector3(tHalf, -tHalf, 0.0F) };
         tMesh.colors = new Color[] { Color.white, Color.white, Color.white, Color.white };
         tMesh.triangles = new int[] { 0, 1, 2, 0, 2, 3 };
         tObj.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent"));

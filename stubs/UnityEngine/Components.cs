@@ -122,6 +122,8 @@ namespace UnityEngine
     public class Camera : Component
     {
         public float farClipPlane = 1000.0F;
+        public bool orthographic;
+        public float orthographicSize = 5.0F;
     }
 
     public class Font

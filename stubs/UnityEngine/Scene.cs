@@ -177,17 +177,17 @@ namespace UnityEngine
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
-        // Itself and its children, leaving out inactive objects, as Unity does.
-        public T[] GetComponentsInChildren<T>()
+        // Itself and its children, leaving out inactive objects unless asked, as Unity does.
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             List<T> found = new List<T>();
-            collect(transform, found);
+            collect(transform, found, includeInactive);
             return found.ToArray();
         }
 
-        static void collect<T>(Transform t, List<T> found)
+        static void collect<T>(Transform t, List<T> found, bool includeInactive)
         {
-            if (!t.gameObject.activeSelf)
+            if (!includeInactive && !t.gameObject.activeSelf)
             {
                 return;
             }
@@ -200,7 +200,7 @@ namespace UnityEngine
             }
             foreach (Transform child in t._children)
             {
-                collect(child, found);
+                collect(child, found, includeInactive);
             }
         }
 

@@ -105,6 +105,7 @@ public class CarSelectTests : IDisposable
         Assert.Equal(car, big.carDataID);
         Assert.Contains(big.carDisplayName.ToUpper(), texts);
         Assert.True(big.isOwned && !black(big));
+        Assert.Equal(LayerMask.NameToLayer("carUI"), big.gibs.layer);
 
         tap(0.0F, 0.0F);
         Assert.Null(current);
@@ -117,6 +118,7 @@ public class CarSelectTests : IDisposable
     {
         GE_MainTests.start(false);
         MGButton back = button(b => b.label.uText.text == "BACK");
+        Assert.Equal(back.w, back.GetComponent<MeshFilter>().mesh.vertices.Max(v => v.x) * 2.0F * back.s);
         tap(back.x + back.w2 + 2.0F, back.y);
         tap(back.x, back.y - back.h2 - 2.0F);
         Assert.Equal(typeof(UI_Screen_CarSelect), current);
