@@ -122,12 +122,12 @@ public class MGNotifications
      #region Android Stuff
     private static void InitializeAndroid()
     {
-        SA_Singleton<AndroidNotificationManager>.Instance.OnNotificationIdLoaded += CheckAppOpenedWithNotificationIOS;
+        SA_Singleton<AndroidNotificationManager>.Instance.OnNotificationIdLoaded += CheckAppOpenedWithNotificationAndroid;
         SA_Singleton<AndroidNotificationManager>.Instance.LocadAppLaunchNotificationId();
     }
 
 
-    private static void CheckAppOpenedWithNotificationIOS(int notificationID)
+    private static void CheckAppOpenedWithNotificationAndroid(int notificationID)
     {
         Debug.Log("OnNotificationIdLoaded: " + notificationID);
         if (notificationID != -1)
@@ -141,7 +141,7 @@ public class MGNotifications
 
 	private static void SetNotificationAndroid(string text, string subtitle, double seconds)
 	{
-		BuildNotificationAndroid(text, subtitle, (int)seconds);
+		BuildNotificationAndroid(text, subtitle, seconds);
 	}
 	
 	private static void BuildNotificationAndroid(string text, string subtitle, double seconds)
@@ -230,19 +230,12 @@ public class MGNotifications
 
     public static string GetNewCarNotificationCopy()
     {
-        string id = "@#";
-		id = "newcar_android_calltoaction";
-
-			
-        return GetRandomCopyByIDTag(id);
+        return GetRandomCopyByIDTag("newcar_android_calltoaction");
     }
 
     public static string GetNewCarNotificationCopySubtitle()
     {
-        string id = "@#";
-		id = "newcar_android_subtitle";
-	
-        return GetRandomCopyByIDTag(id);
+        return GetRandomCopyByIDTag("newcar_android_subtitle");
     }
 
 
