@@ -323,8 +323,7 @@ public class MGGameServices
             if (l == Data.leaderboard.none) continue;
 
             string id = l.androidID;
-            GPLeaderBoard board = null;
-            board = GooglePlayManager.Instance.GetLeaderBoard(id);
+            GPLeaderBoard board = GooglePlayManager.Instance.GetLeaderBoard(id);
             if (board != null)
             {
                 List<GPScore> todayScores = board.GetScoresList(GPBoardTimeSpan.TODAY, GPCollectionType.GLOBAL);
