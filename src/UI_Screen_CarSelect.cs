@@ -400,11 +400,11 @@ public class UI_Screen_CarSelect : UI_Screen_Thumbdrift_Base
         if(customInputVal != string.Empty)
         {   
             GE_PlayerCar tCar = null;
-            foreach(GE_PlayerCar cers in _cars)
+            foreach(GE_PlayerCar car in _cars)
             {
-                if(customInputVal == cers.carDataID)
+                if(customInputVal == car.carDataID)
                 {
-                    tCar = cers;
+                    tCar = car;
                 }
             }
 
@@ -1099,25 +1099,25 @@ public class UI_Screen_CarSelect : UI_Screen_Thumbdrift_Base
         }
 
         float mnDst = float.MaxValue;
-        GE_PlayerCar dude = null;
+        GE_PlayerCar tClosestCar = null;
                       
-        TimeSpan ogan = GE_GameSettings.timeTilFreebie;
+        TimeSpan tTimeTilFreebie = GE_GameSettings.timeTilFreebie;
 
         bool tFreeAvail = false;
 
         if(_freeCarTextTime != null)
         {
-            if(ogan.TotalSeconds > 0)
+            if(tTimeTilFreebie.TotalSeconds > 0)
             {
-                string tHou = ogan.Hours.ToString();
+                string tHou = tTimeTilFreebie.Hours.ToString();
                 if(tHou.Length < 2)
                     tHou = "0" + tHou;
 
-                string tMin = ogan.Minutes.ToString();
+                string tMin = tTimeTilFreebie.Minutes.ToString();
                 if(tMin.Length < 2)
                     tMin = "0" + tMin;
 
-                string tSec = ogan.Seconds.ToString();
+                string tSec = tTimeTilFreebie.Seconds.ToString();
                 if(tSec.Length < 2)
                     tSec = "0" + tSec;
                         
@@ -1144,7 +1144,7 @@ public class UI_Screen_CarSelect : UI_Screen_Thumbdrift_Base
 
         if(MGLocalStorage.getInt("didUnlockFirstCar",0) == 1)
         {
-            if((ogan.TotalSeconds <= 0 && GE_Timer.instance.statusOk() == true) && _btnBuyRandomThing != null)
+            if((tTimeTilFreebie.TotalSeconds <= 0 && GE_Timer.instance.statusOk() == true) && _btnBuyRandomThing != null)
             {
                 _btnBuyRandomThingCoinIcon.visible = false;
                 MGMeshUtil.setMeshColor(_btnBuyRandomThing,Color.white,false,false);
@@ -1227,7 +1227,7 @@ public class UI_Screen_CarSelect : UI_Screen_Thumbdrift_Base
             if(Mathf.Abs(_cars[i].x) < mnDst)
             {
                 mnDst = Mathf.Abs(_cars[i].x);
-                dude = _cars[i];
+                tClosestCar = _cars[i];
                 savedIndex = i;
             }
         }
@@ -1349,14 +1349,14 @@ public class UI_Screen_CarSelect : UI_Screen_Thumbdrift_Base
         }
 
         float tCarDistToCenter = 0.0F;
-        if(dude != null)
+        if(tClosestCar != null)
         {
 
-            if(dude.isOwned == true || dude.alwaysUnlocked == true)
+            if(tClosestCar.isOwned == true || tClosestCar.alwaysUnlocked == true)
             {
                 if(_currentDragDiff.x > 0.01f && GE_GameSettings.selectedCar == string.Empty)
                 {
-                    GE_GameSettings.selectedCar = dude.carDataID;
+                    GE_GameSettings.selectedCar = tClosestCar.carDataID;
                 }
             }
 
@@ -1364,29 +1364,29 @@ public class UI_Screen_CarSelect : UI_Screen_Thumbdrift_Base
             {
                 if(_btnSelectInvis != null)
                 {
-                    _btnSelectInvis.gameObject.SetActive(dude.isOwned == true ? true : false);
+                    _btnSelectInvis.gameObject.SetActive(tClosestCar.isOwned == true ? true : false);
                 }
 
-                _selectedCarString = (dude.isOwned == true || dude.alwaysUnlocked == true ? dude.carDataID : string.Empty);
+                _selectedCarString = (tClosestCar.isOwned == true || tClosestCar.alwaysUnlocked == true ? tClosestCar.carDataID : string.Empty);
             }
 
 
             if(_carDragEngaged == false && _autoScrollTimer < 0.0F)
             {
-                float tDistFromCenter = -dude.x;
+                float tDistFromCenter = -tClosestCar.x;
                 _falloffDragDiff += new Vector3(tDistFromCenter * 0.1F * _correctionVel,0.0F,0.0F);
                 _falloffDragDiff += (new Vector3(tDistFromCenter * 0.1F,0.0F,0.0F) - _falloffDragDiff) * 0.25F * _correctionVel;
             }
 
-            dude.turnTableSpeed += 0.025F;
-            if(dude.turnTableSpeed > 1.0F)
+            tClosestCar.turnTableSpeed += 0.025F;
+            if(tClosestCar.turnTableSpeed > 1.0F)
             {
-                dude.turnTableSpeed = 1.0F;
+                tClosestCar.turnTableSpeed = 1.0F;
             }
 
             _largeformCarTimer += MGTime.deltaTime;
 
-            if((dude.carDisplayName != _currentDisplayedName && _currentDragDiff.x < 50.0F) || _rebuildSelectedCarDisplay == true)
+            if((tClosestCar.carDisplayName != _currentDisplayedName && _currentDragDiff.x < 50.0F) || _rebuildSelectedCarDisplay == true)
             {
                 if(_currentCar != null)
                 {
@@ -1395,7 +1395,7 @@ public class UI_Screen_CarSelect : UI_Screen_Thumbdrift_Base
                 
                 if(_largeformCarTimer > 0.5F)
                 {
-                    buildLargeFormCar(dude.transform,dude);
+                    buildLargeFormCar(tClosestCar.transform,tClosestCar);
                     _rebuildSelectedCarDisplay = false;
                 }
             }
@@ -1414,7 +1414,7 @@ public class UI_Screen_CarSelect : UI_Screen_Thumbdrift_Base
                     }
                     else if(_timeSinceLastTouch > _timeWaitUntilTurntableStarts && _currentCar.isOwned == true)
                     {
-                        _currentCar.basePivot.transform.Rotate(new Vector3(0.0F,dude.turnTableSpeed,0.0F));
+                        _currentCar.basePivot.transform.Rotate(new Vector3(0.0F,tClosestCar.turnTableSpeed,0.0F));
                     }
                 }
             	_timeToStartDrifting -= MGTime.deltaTime;
@@ -1515,11 +1515,11 @@ public class UI_Screen_CarSelect : UI_Screen_Thumbdrift_Base
     {
         if (freeCar)
         {
-            MGGameServices.SetAchievement((DAchievement)(Data.achievement.car_free), true);
+            MGGameServices.SetAchievement(Data.achievement.car_free, true);
         }
         else
         {
-            MGGameServices.SetAchievement((DAchievement)(Data.achievement.car_new), true);
+            MGGameServices.SetAchievement(Data.achievement.car_new, true);
         }
 
         SetAchievementCarsOwned();
@@ -1529,11 +1529,11 @@ public class UI_Screen_CarSelect : UI_Screen_Thumbdrift_Base
     {
         if (GE_GameSettings.numCarsOwned >= 10)
         {
-            MGGameServices.SetAchievement((DAchievement)(Data.achievement.car_10), true);
+            MGGameServices.SetAchievement(Data.achievement.car_10, true);
         }
         if (GE_GameSettings.numCarsOwned >= 30)
         {
-            MGGameServices.SetAchievement((DAchievement)(Data.achievement.car_30), true);
+            MGGameServices.SetAchievement(Data.achievement.car_30, true);
         }
     }
 
