@@ -133,7 +133,7 @@ public class MGUIScreenBase : MGBaseObject
         tText.font = font;
         tText.fontSize = fontSize;
         tText.color = color ?? Color.white;
-        tText.alignment = (TextAnchor)((inVAlign == MGTextField.vAlign.bottom ? 6 : 3) + (int)inHAlign);
+        tText.alignment = (inVAlign == MGTextField.vAlign.bottom ? TextAnchor.LowerLeft : TextAnchor.MiddleLeft) + (int)inHAlign;
         MGTextField tField = add(tObj.AddComponent<MGTextField>(), tText.color);
         if (maxWidth > 0.0F && tField.w > maxWidth)
         {
